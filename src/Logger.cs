@@ -1,4 +1,5 @@
 using CustomDevelopment.Common.Logging;
+using Common = CustomDevelopment.Common;
 using System;
 using VideoOS.Platform;
 

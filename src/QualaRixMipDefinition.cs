@@ -19,7 +19,7 @@ namespace QualaRix
 
         public override string VersionString => Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
-        public override Image Icon => Resources.Server;
+        public override Image Icon => Properties.Resources.Server;
 
         public override void Init()
         {

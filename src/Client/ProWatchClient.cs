@@ -248,43 +248,43 @@ namespace QualaRix.Client
                 case 500:
                 case 608:
                 case 611:
-                    doorMode = DoorModes.DS_Open;
-                    lockMode = LockModes.DS_Unlocked;
+                    doorMode = DoorStatusId.Open;
+                    lockMode = DoorStatusId.Unlocked;
                     revertTimeoutEnabled = true;
                     revertTimeoutMs = 5000;
                     break;
                 case 601:
-                    lockMode = LockModes.DS_Unlocked;
+                    lockMode = DoorStatusId.Unlocked;
                     break;
                 case 602:
-                    lockMode = LockModes.DS_Locked;
+                    lockMode = DoorStatusId.Locked;
                     break;
                 case 603:
-                    lockMode = LockModes.DS_FacilityCode;
+                    lockMode = DoorStatusId.FacilityCode;
                     break;
                 case 604:
-                    lockMode = LockModes.DS_CardOnly;
+                    lockMode = DoorStatusId.CardOnly;
                     break;
                 case 605:
-                    lockMode = LockModes.DS_PinOnly;
+                    lockMode = DoorStatusId.PinOnly;
                     break;
                 case 606:
-                    lockMode = LockModes.DS_CardAndPin;
+                    lockMode = DoorStatusId.CardAndPin;
                     break;
                 case 607:
-                    lockMode = LockModes.DS_CardOrPin;
+                    lockMode = DoorStatusId.CardOrPin;
                     break;
                 // These codes change only the door position, opening or closing it. The lock mode
                 // stays untouched.
                 case 900:
                 case 902:
                 case 903:
-                    doorMode = DoorModes.DS_Open;
+                    doorMode = DoorStatusId.Open;
                     break;
                 case 10900:
                 case 10902:
                 case 10903:
-                    doorMode = DoorModes.DS_Closed;
+                    doorMode = DoorStatusId.Closed;
                     break;
             }
 
@@ -608,31 +608,31 @@ namespace QualaRix.Client
 
             // The reader status gives no door position, so the door is always reported as closed.
             // A reader mode that is not listed keeps the lock mode at locked.
-            string doorMode = DoorModes.DS_Closed;
+            string doorMode = DoorStatusId.Closed;
 
-            string lockMode = LockModes.DS_Locked;
+            string lockMode = DoorStatusId.Locked;
             switch (reader.Mode)
             {
                 case PWReaderMode.Unlocked:
-                    lockMode = LockModes.DS_Unlocked;
+                    lockMode = DoorStatusId.Unlocked;
                     break;
                 case PWReaderMode.Locked:
-                    lockMode = LockModes.DS_Locked;
+                    lockMode = DoorStatusId.Locked;
                     break;
                 case PWReaderMode.FacilityCode:
-                    lockMode = LockModes.DS_FacilityCode;
+                    lockMode = DoorStatusId.FacilityCode;
                     break;
                 case PWReaderMode.CardOnly:
-                    lockMode = LockModes.DS_CardOnly;
+                    lockMode = DoorStatusId.CardOnly;
                     break;
                 case PWReaderMode.PinOnly:
-                    lockMode = LockModes.DS_PinOnly;
+                    lockMode = DoorStatusId.PinOnly;
                     break;
                 case PWReaderMode.CardAndPin:
-                    lockMode = LockModes.DS_CardAndPin;
+                    lockMode = DoorStatusId.CardAndPin;
                     break;
                 case PWReaderMode.CardOrPin:
-                    lockMode = LockModes.DS_CardOrPin;
+                    lockMode = DoorStatusId.CardOrPin;
                     break;
             }
 

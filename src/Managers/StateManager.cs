@@ -414,7 +414,7 @@ namespace QualaRix.Managers
         /// access point prefix from its id. For "AP_12" the result is "12". Returns null when the
         /// door has no reader child.
         /// </summary>
-        private string GetReaderIdForDoor(string doorId, IEnumerable<ACUnit> units)
+        internal string GetReaderIdForDoor(string doorId, IEnumerable<ACUnit> units)
         {
             // Reader units are named as "AP_<readerId>" where AP represents Access Point
             string readerId = units.FirstOrDefault(

@@ -1,0 +1,7 @@
+namespace QualaRix.Models
+{
+    internal class PWSite
+    {
+        public string SiteID { get; set; }
+    }
+}
