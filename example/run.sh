@@ -1,8 +1,10 @@
 #!/usr/bin/env bash
-# Starts the server stand-in and the example (the host's part) together, after the README's build.
+# Builds and starts the server stand-in and the example (the host's part) together.
 # Arguments go to the example as key=value settings.
 set -euo pipefail
 cd "$(dirname "$0")/.."
+dotnet build -v q -nologo -clp:ErrorsOnly stubs/ProWatchServer/ProWatchServer.csproj
+dotnet build -v q -nologo -clp:ErrorsOnly example/QualaRix.Example.csproj
 dotnet stubs/ProWatchServer/bin/Debug/net10.0/ProWatchServer.dll &
 server=$!
 trap 'kill $server' EXIT
