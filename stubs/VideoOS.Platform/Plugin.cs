@@ -173,14 +173,12 @@ namespace VideoOS.Platform.AccessControl.Plugin
             EventTypeId = eventTypeId;
             SourceId = sourceId;
             Message = message;
-            CredentialHolderIds = credentialHolderIds;
         }
 
         public string Id { get; }
         public string EventTypeId { get; }
         public string SourceId { get; }
         public string Message { get; }
-        public IEnumerable<string> CredentialHolderIds { get; }
     }
 
     public class ACCredentialHolder
