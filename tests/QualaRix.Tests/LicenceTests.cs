@@ -1,8 +1,6 @@
 using QualaRix.Client;
 using QualaRix.Constants;
 using QualaRix.Plugin;
-using System;
-using System.Text.Json;
 using System.Threading.Tasks;
 using VideoOS.Platform.AccessControl.Alarms;
 using Xunit;
@@ -47,21 +45,15 @@ namespace QualaRix.Tests
         [Fact]
         public async Task AlarmDisposition_ReachesNoAlarm()
         {
-            var client = _server.CreateClient();
+            var client = await _server.ConnectAsync();
             var repository = new ACAlarmRepository();
             var synchronizer = new AlarmSynchronizer(client, repository);
-            var connected = new TaskCompletionSource<bool>();
-            var disposition = new TaskCompletionSource<string>();
-            client.Connected += (s, e) => connected.TrySetResult(true);
-            client.AlarmDispositionChanged += (s, e) => disposition.TrySetResult(e.EventId);
-            await client.Connect();
-            await connected.Task.Within();
-            var json = await _server.PostAsync("simulate/events", """{"EventCode":603,"HardwareID":"0x00D1000000000004"}""");
-            var eventId = JsonDocument.Parse(json).RootElement.GetProperty("EventID").GetString();
+            var disposition = ServerFixture.Next<AlarmUpdatedEventArgs>(h => client.AlarmDispositionChanged += h);
+            var eventId = await _server.PostEventAsync(603, "0x00D1000000000004");
 
             await client.ClearAlarm(eventId);
 
-            Assert.Equal(eventId, await disposition.Task.Within());
+            Assert.Equal(eventId, (await disposition.Within()).EventId);
             Assert.Null(repository.GetAlarmState(eventId));
             synchronizer.Close();
             await client.Disconnect();

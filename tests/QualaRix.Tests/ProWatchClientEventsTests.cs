@@ -1,7 +1,6 @@
 using QualaRix.Client;
 using QualaRix.Constants;
 using System;
-using System.Text.Json;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -21,33 +20,11 @@ namespace QualaRix.Tests
             _server = server;
         }
 
-        private static Task<T> Next<T>(Action<EventHandler<T>> subscribe)
-        {
-            var received = new TaskCompletionSource<T>();
-            subscribe((sender, e) => received.TrySetResult(e));
-            return received.Task;
-        }
-
-        private async Task<ProWatchClient> ConnectAsync()
-        {
-            var client = _server.CreateClient();
-            var connected = Next<EventArgs>(h => client.Connected += new EventHandler(h));
-            await client.Connect();
-            await connected.Within();
-            return client;
-        }
-
-        private async Task<string> PostEventAsync(int eventCode, string hardwareId)
-        {
-            var json = await _server.PostAsync("simulate/events", $$"""{"EventCode":{{eventCode}},"HardwareID":"{{hardwareId}}"}""");
-            return JsonDocument.Parse(json).RootElement.GetProperty("EventID").GetString();
-        }
-
         [Fact]
         public async Task ConnectAndDisconnect_RaiseConnectedAndDisconnected()
         {
-            var client = await ConnectAsync();
-            var disconnected = Next<EventArgs>(h => client.Disconnected += new EventHandler(h));
+            var client = await _server.ConnectAsync();
+            var disconnected = ServerFixture.Next<EventArgs>(h => client.Disconnected += new EventHandler(h));
 
             await client.Disconnect();
 
@@ -57,9 +34,9 @@ namespace QualaRix.Tests
         [Fact]
         public async Task MomentaryUnlock_ComesBackAsReaderEventAndTemporaryOpenUnlockedState()
         {
-            var client = await ConnectAsync();
-            var triggered = Next<EventTriggeredEventArgs>(h => client.EventTriggered += h);
-            var updated = Next<DoorStateUpdatedEventArgs>(h => client.StateUpdated += h);
+            var client = await _server.ConnectAsync();
+            var triggered = ServerFixture.Next<EventTriggeredEventArgs>(h => client.EventTriggered += h);
+            var updated = ServerFixture.Next<DoorStateUpdatedEventArgs>(h => client.StateUpdated += h);
 
             client.MomentaryUnlock("0x00D1000000000004");
 
@@ -74,11 +51,11 @@ namespace QualaRix.Tests
         [Fact]
         public async Task InputPointEvent_ComesFromTheDoorAndChangesOnlyItsPosition()
         {
-            var client = await ConnectAsync();
-            var triggered = Next<EventTriggeredEventArgs>(h => client.EventTriggered += h);
-            var updated = Next<DoorStateUpdatedEventArgs>(h => client.StateUpdated += h);
+            var client = await _server.ConnectAsync();
+            var triggered = ServerFixture.Next<EventTriggeredEventArgs>(h => client.EventTriggered += h);
+            var updated = ServerFixture.Next<DoorStateUpdatedEventArgs>(h => client.StateUpdated += h);
 
-            var eventId = await PostEventAsync(10900, "0x00D1000000000002");
+            var eventId = await _server.PostEventAsync(10900, "0x00D1000000000002");
 
             var acEvent = (await triggered.Within()).Event;
             Assert.Equal((eventId, "10900_9", "0x00C1000000000001"), (acEvent.Id, acEvent.EventTypeId, acEvent.SourceId));
@@ -90,11 +67,11 @@ namespace QualaRix.Tests
         [Fact]
         public async Task EventOfOtherHardwareType_IsNotRelayed()
         {
-            var client = await ConnectAsync();
-            var triggered = Next<EventTriggeredEventArgs>(h => client.EventTriggered += h);
+            var client = await _server.ConnectAsync();
+            var triggered = ServerFixture.Next<EventTriggeredEventArgs>(h => client.EventTriggered += h);
 
-            await PostEventAsync(700, "0x00D1000000000003");
-            var readerEventId = await PostEventAsync(900, "0x00D1000000000001");
+            await _server.PostEventAsync(700, "0x00D1000000000003");
+            var readerEventId = await _server.PostEventAsync(900, "0x00D1000000000001");
 
             Assert.Equal(readerEventId, (await triggered.Within()).Event.Id);
             await client.Disconnect();
@@ -103,9 +80,9 @@ namespace QualaRix.Tests
         [Fact]
         public async Task AcknowledgeAlarm_ComesBackAsDispositionWithState4()
         {
-            var client = await ConnectAsync();
-            var disposition = Next<AlarmUpdatedEventArgs>(h => client.AlarmDispositionChanged += h);
-            var eventId = await PostEventAsync(603, "0x00D1000000000001");
+            var client = await _server.ConnectAsync();
+            var disposition = ServerFixture.Next<AlarmUpdatedEventArgs>(h => client.AlarmDispositionChanged += h);
+            var eventId = await _server.PostEventAsync(603, "0x00D1000000000001");
 
             await client.AcknowledgeAlarm(eventId);
 
@@ -117,8 +94,8 @@ namespace QualaRix.Tests
         [Fact]
         public async Task BadgeChange_ComesBackAsCredentialHolderChanged()
         {
-            var client = await ConnectAsync();
-            var changed = Next<CredentialHolderChangedEventArgs>(h => client.CredentialHolderChanged += h);
+            var client = await _server.ConnectAsync();
+            var changed = ServerFixture.Next<CredentialHolderChangedEventArgs>(h => client.CredentialHolderChanged += h);
 
             await _server.PostAsync("simulate/badges/0x00F1000000000003", """{"LastName":"Andersen"}""");
 

@@ -8,6 +8,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
 using System.Threading.Tasks;
 using VideoOS.Platform.AccessControl.Plugin;
 using Xunit;
@@ -85,6 +86,31 @@ namespace QualaRix.Tests
             using var response = await http.PostAsync(ApiUrl + path, new StringContent(json, Encoding.UTF8, "application/json"));
             response.EnsureSuccessStatusCode();
             return await response.Content.ReadAsStringAsync();
+        }
+
+        public static Task<T> Next<T>(Action<EventHandler<T>> subscribe)
+        {
+            var received = new TaskCompletionSource<T>();
+            subscribe((sender, e) => received.TrySetResult(e));
+            return received.Task;
+        }
+
+        internal async Task<ProWatchClient> ConnectAsync()
+        {
+            var client = CreateClient();
+            var connected = Next<EventArgs>(h => client.Connected += new EventHandler(h));
+            await client.Connect();
+            await connected.Within();
+            return client;
+        }
+
+        /// <summary>
+        /// Plays the door hardware reporting an event, and gives the event's id.
+        /// </summary>
+        public async Task<string> PostEventAsync(int eventCode, string hardwareId)
+        {
+            var json = await PostAsync("simulate/events", $$"""{"EventCode":{{eventCode}},"HardwareID":"{{hardwareId}}"}""");
+            return JsonDocument.Parse(json).RootElement.GetProperty("EventID").GetString();
         }
 
         public void Dispose()
