@@ -48,7 +48,14 @@ internal static class Program
         var system = plugin.GenerateAccessControlSystem();
         system.ACAlarmRepository = repository;
         system.Init(null);
-        system.SetProperties(properties);
+        if (validation.IsValid)
+        {
+            system.SetProperties(properties);
+        }
+        else
+        {
+            Console.WriteLine("Settings not applied: the host keeps settings that fail validation out of the system");
+        }
 
         var fetched = new TaskCompletionSource<ACConfiguration>();
         var eventIds = new List<string>();
