@@ -26,13 +26,13 @@ namespace VideoOS.Platform
     }
 
     /// <summary>
-    /// The host's environment: Standalone unless the host sets another type.
+    /// The host's environment: always Standalone here, since no host runs the plug-in.
     /// </summary>
     public class EnvironmentManager
     {
         public static EnvironmentManager Instance { get; } = new EnvironmentManager();
 
-        public EnvironmentType EnvironmentType { get; set; } = EnvironmentType.Standalone;
+        public EnvironmentType EnvironmentType { get; } = EnvironmentType.Standalone;
 
         public void Log(bool error, string source, string message)
         {
