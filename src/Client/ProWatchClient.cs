@@ -197,14 +197,14 @@ namespace QualaRix.Client
             string eventSourceId = null;
             // Reader events use the prefixed hardware ID, which is the same ID GetDoorsAsync gives
             // access point units. Input point events use the logical device ID, which is the door
-            // unit's ID.
+            // unit's ID, and null when the input point belongs to no logical device.
             if (pwEvent.HardwareType == PWDeviceType.pwCategory.Reader)
             {
                 eventSourceId = MilestoneConstants.AccessPointUnitPrefix + pwEvent.HardwareID;
             }
             else
             {
-                eventSourceId = pwEvent.LogicalDevice.LogDevID;
+                eventSourceId = pwEvent.LogicalDevice?.LogDevID;
             }
 
             var badgeIds = new List<string>();
@@ -227,9 +227,11 @@ namespace QualaRix.Client
                 null);
 
             EventTriggered?.Invoke(this, new EventTriggeredEventArgs(eventArgs));
-            // LogicalDevice is dereferenced here without a null check, both for input points and
-            // for readers.
-            UpdateDoorState(pwEvent.LogicalDevice.LogDevID, pwEvent.EventCode);
+            // Hardware that belongs to no logical device has no door whose state could change.
+            if (pwEvent.LogicalDevice != null)
+            {
+                UpdateDoorState(pwEvent.LogicalDevice.LogDevID, pwEvent.EventCode);
+            }
         }
 
         private void UpdateDoorState(string logDevId, int eventCode)
@@ -514,9 +516,9 @@ namespace QualaRix.Client
                 return new ACCredentialHolderSearchResults(new List<ACCredentialHolderSearchResult>(), false);
             }
 
-            // Matching is case-sensitive and checks only the first and last names. An empty search
-            // string returns every badge. A badge with a null name would throw here.
-            badges = badges.Where(b => string.IsNullOrEmpty(searchString) || b.FirstName.Contains(searchString) || b.LastName.Contains(searchString));
+            // Matching is case-sensitive and checks only the first and last names; a null name
+            // matches nothing. An empty search string returns every badge.
+            badges = badges.Where(b => string.IsNullOrEmpty(searchString) || (b.FirstName?.Contains(searchString) ?? false) || (b.LastName?.Contains(searchString) ?? false));
 
             // Count is taken before Take, so searchMore is true when at least one match beyond the
             // limit exists. For example, 12 matches with a limit of 10 returns 10 results and sets

@@ -194,11 +194,11 @@ namespace QualaRix.Managers
             }
 
             // The revert target is taken from the cache before the update below, so it is the
-            // state from before the temporary change. GetDoorState returns null for an uncached
-            // door, and originalState is read without a null check.
+            // state from before the temporary change. An uncached door goes back to closed, with
+            // the reader mode that the revert reads from the server, as GetDoorStatusAsync gives it.
             if (e.ShouldRevert)
             {
-                DoorState originalState = GetDoorState(e.DoorId);
+                DoorState originalState = GetDoorState(e.DoorId) ?? new DoorState(DoorStatusId.Closed, DoorStatusId.Unknown);
                 ScheduleRevert(e.DoorId, new DoorState(originalState.Position, originalState.ReaderMode), e.TimeoutMs);
             }
 
@@ -291,9 +291,8 @@ namespace QualaRix.Managers
                 // cancel existing revert task if one is already scheduled for this door
                 CancellationTokenSource cts = scheduledRevert.Cts;
                 cts.Cancel();
-                // The old delay task still holds this params object and sees the replaced token
-                // only after it resumes, so it is cancelled and disposed first, then a fresh
-                // source is stored.
+                // The old delay task holds the token of the source it started with, so it sees
+                // that source cancelled; the source is disposed, then a fresh one is stored.
                 cts.Dispose();
                 
                 scheduledRevert.Cts = new CancellationTokenSource();
@@ -313,19 +312,20 @@ namespace QualaRix.Managers
                     ReaderId = readerId,
                     Cts = new CancellationTokenSource(),
                     DoorState = originalState,
-                    DoorProperties = doorUnit.Properties
+                    DoorProperties = doorUnit?.Properties
                 };
                 _scheduledReverts[doorId] = scheduledRevert;
             }
 
+            CancellationToken token = scheduledRevert.Cts.Token;
             Task.Run(async () =>
             {
                 try
                 {
-                    await Task.Delay(timeoutMs, scheduledRevert.Cts.Token);
+                    await Task.Delay(timeoutMs, token);
 
                     // Check if the task was cancelled during the delay
-                    if (!scheduledRevert.Cts.IsCancellationRequested)
+                    if (!token.IsCancellationRequested)
                     {
                         _scheduledReverts.TryRemove(doorId, out _);
                         if (scheduledRevert.ReaderId != null)

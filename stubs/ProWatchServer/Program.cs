@@ -45,7 +45,7 @@ async Task<JsonObject> ReadBody(HttpRequest req)
     foreach (var ld in Items("logicalDevices"))
         foreach (var hw in (ld["LogDevHardware"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
             if (S(hw["HardwareID"]) == hwId) return (ld, hw);
-    return (null, null);
+    return (null, Find("hardware", "HardwareID", hwId));   // hardware that belongs to no logical device
 }
 
 // Builds an event as if the hardware reported it, remembers it by EventID; null when the hardware is unknown.
@@ -65,7 +65,7 @@ JsonObject MakeEvent(int code, string hwId, string badgeId, string message)
         ["EventDate"] = DateTime.UtcNow.ToString("o"),
         ["HardwareID"] = hwId,
         ["HardwareType"] = hwType,
-        ["LogicalDevice"] = new JsonObject { ["LogDevID"] = S(ld["LogDevID"]), ["Description"] = S(ld["Description"]) },
+        ["LogicalDevice"] = ld == null ? null : new JsonObject { ["LogDevID"] = S(ld["LogDevID"]), ["Description"] = S(ld["Description"]) },
         ["Badge"] = badgeId == null ? null : new JsonObject { ["BadgeID"] = badgeId },
     };
     sentEvents[S(ev["EventID"])] = ev;

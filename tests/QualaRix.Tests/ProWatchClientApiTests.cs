@@ -92,6 +92,14 @@ namespace QualaRix.Tests
         }
 
         [Fact]
+        public async Task SearchCredentialHolders_MatchesABadgeThatHasNoFirstName()
+        {
+            var results = await _server.CreateClient().SearchCredentialHoldersAsync("Oka", 10);
+
+            Assert.Equal(["0x00F1000000000006"], results.Results.Select(r => r.Id));
+        }
+
+        [Fact]
         public async Task GetCredentialHolder_GivesPhotoBadgeTypeAndCustomField()
         {
             var holder = await _server.CreateClient().GetCredentialHolderAsync("0x00F1000000000001");

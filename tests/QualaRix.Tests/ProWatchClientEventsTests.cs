@@ -65,6 +65,19 @@ namespace QualaRix.Tests
         }
 
         [Fact]
+        public async Task EventOfInputPointInNoLogicalDevice_IsStillRelayed()
+        {
+            var client = await _server.ConnectAsync();
+            var triggered = ServerFixture.Next<EventTriggeredEventArgs>(h => client.EventTriggered += h);
+
+            var eventId = await _server.PostEventAsync(10900, "0x00D100000000000A");
+
+            var acEvent = (await triggered.Within()).Event;
+            Assert.Equal((eventId, "10900_9", null), (acEvent.Id, acEvent.EventTypeId, acEvent.SourceId));
+            await client.Disconnect();
+        }
+
+        [Fact]
         public async Task EventOfOtherHardwareType_IsNotRelayed()
         {
             var client = await _server.ConnectAsync();
