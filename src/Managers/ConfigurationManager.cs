@@ -137,14 +137,14 @@ namespace QualaRix.Managers
         /// </summary>
         public override void StartFetchConfiguration()
         {
-            CancellationToken cts;
+            CancellationToken cancellationToken;
             lock (_ctsLock)
             {
                 // A new request cancels any fetch still running, so only the most recent fetch can
                 // run through to the end and report a configuration.
                 _fetchConfigurationCts?.Cancel();
                 _fetchConfigurationCts = new CancellationTokenSource();
-                cts = _fetchConfigurationCts.Token;
+                cancellationToken = _fetchConfigurationCts.Token;
             }
 
             // Start a thread to retrieve the configuration
@@ -154,7 +154,7 @@ namespace QualaRix.Managers
                 {
                     // Runs on the thread pool so the caller is not blocked; results and errors
                     // reach the platform only through FireFetchConfigurationStatusChanged.
-                    await FetchConfigurationAsync(cts);
+                    await FetchConfigurationAsync(cancellationToken);
                 }
                 catch (Exception ex)
                 {
@@ -164,7 +164,7 @@ namespace QualaRix.Managers
             });
         }
 
-        private async Task FetchConfigurationAsync(CancellationToken cts)
+        private async Task FetchConfigurationAsync(CancellationToken cancellationToken)
         {
             Logger.Instance.LogDebug("FetchConfigurationAsync called");
 
@@ -192,25 +192,25 @@ namespace QualaRix.Managers
                 // Cancellation is checked after each remote step, so a superseded fetch stops at
                 // the next checkpoint; the call in progress is not aborted because the token is
                 // not passed to the client.
-                cts.ThrowIfCancellationRequested();
+                cancellationToken.ThrowIfCancellationRequested();
 
                 // Get door controllers
                 FireFetchConfigurationStatusChanged(new ACFetchConfigurationStatusChangedEventArgs(0.25, "Retrieving door controllers..."));
 
                 var doorControllers = await _client.GetDoorControllersAsync();
-                cts.ThrowIfCancellationRequested();
+                cancellationToken.ThrowIfCancellationRequested();
 
                 // Get doors
                 FireFetchConfigurationStatusChanged(new ACFetchConfigurationStatusChangedEventArgs(0.5, "Retrieving doors..."));
                 // Doors are looked up for the controllers just fetched, so this step has to follow
                 // the controller step.
                 var doors = await _client.GetDoorsAsync(doorControllers);
-                cts.ThrowIfCancellationRequested();
+                cancellationToken.ThrowIfCancellationRequested();
 
                 // Get event types
                 FireFetchConfigurationStatusChanged(new ACFetchConfigurationStatusChangedEventArgs(0.75, "Retrieving event types..."));
                 var eventTypes = await _client.GetEventTypesAsync();
-                cts.ThrowIfCancellationRequested();
+                cancellationToken.ThrowIfCancellationRequested();
 
                 // Build the AC configuration
                 var config = BuildConfiguration(doorControllers, doors, eventTypes);
