@@ -252,11 +252,11 @@ namespace QualaRix.Managers
             // Event type Ids ending in "_" plus the input point hardware type become the door
             // type's events, and those ending in "_" plus the reader type become the access point
             // type's events. Any other event type is only added to the list.
-            var e1 = eventTypes.Where(e => e.Id.EndsWith($"_{ProWatchConstants.HardwareTypeInputPoint}")).Select(e => e.Id);
-            elements.Add(ElementTypes.CreateDoorType(e1));
+            var doorEventTypeIds = eventTypes.Where(e => e.Id.EndsWith($"_{ProWatchConstants.HardwareTypeInputPoint}")).Select(e => e.Id);
+            elements.Add(ElementTypes.CreateDoorType(doorEventTypeIds));
 
-            var e2 = eventTypes.Where(e => e.Id.EndsWith($"_{ProWatchConstants.HardwareTypeReader}")).Select(e => e.Id);
-            elements.Add(ElementTypes.CreateAccessPointType(e2));
+            var accessPointEventTypeIds = eventTypes.Where(e => e.Id.EndsWith($"_{ProWatchConstants.HardwareTypeReader}")).Select(e => e.Id);
+            elements.Add(ElementTypes.CreateAccessPointType(accessPointEventTypeIds));
 
             elements.AddRange(doorControllers);
             elements.AddRange(doors);
