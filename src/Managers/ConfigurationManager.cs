@@ -239,7 +239,6 @@ namespace QualaRix.Managers
             IEnumerable<ACUnit> doors,
             IEnumerable<ACEventType> eventTypes)
         {
-            ACConfiguration result = null;
             List<ACElement> elements = new List<ACElement>();
             elements.Add(ElementTypes.ServerType);
             elements.Add(ElementTypes.DoorControllerType);
@@ -270,14 +269,13 @@ namespace QualaRix.Managers
             {
                 // The whole element list is validated here; an ACConfigurationException is logged
                 // and rethrown, and FetchConfigurationAsync turns it into an error status.
-                result = ACConfiguration.CreateACConfiguration(DateTime.UtcNow, elements);
+                return ACConfiguration.CreateACConfiguration(DateTime.UtcNow, elements);
             }
             catch (ACConfigurationException x)
             {
                 Logger.Instance.LogError("ProWatchACPlugin.ConfigurationManager", $"Error building configuration: {x.Message}");
                 throw;
             }
-            return result;
         }
 
         /// <summary>
