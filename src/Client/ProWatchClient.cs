@@ -605,7 +605,7 @@ namespace QualaRix.Client
             if(reader == null)
             {
                 Logger.Instance.LogError("Failed to get hardware status for reader: " + operationableInstanceId);
-                return new Wrappers.DoorState("DS_Unknown", "DS_Unknown");
+                return new Wrappers.DoorState(DoorStatusId.Unknown, DoorStatusId.Unknown);
             }
 
             // The reader status gives no door position, so the door is always reported as closed.

@@ -17,11 +17,11 @@ namespace QualaRix.Constants
         /// These ids match the DoorStatusId values, so a stored status string can be used directly
         /// as a state type id.
         /// </summary>
-        public static ACStateType DoorUnknown = new ACStateType("DS_Unknown", "Unknown", ACBuiltInIconKeys.DoorUnknown, 
+        public static ACStateType DoorUnknown = new ACStateType(DoorStatusId.Unknown, "Unknown", ACBuiltInIconKeys.DoorUnknown, 
             null, new[] { TypeCategories.ACBuiltInStateTypeCategories.Error });
-        public static ACStateType DoorLocked = new ACStateType("DS_Locked", "Locked", ACBuiltInIconKeys.DoorClosedLocked,
+        public static ACStateType DoorLocked = new ACStateType(DoorStatusId.Locked, "Locked", ACBuiltInIconKeys.DoorClosedLocked,
             null, new[] { TypeCategories.ACBuiltInStateTypeCategories.DoorStateLocked });
-        public static ACStateType DoorUnlocked = new ACStateType("DS_Unlocked", "Unlocked", ACBuiltInIconKeys.DoorClosedUnlocked,
+        public static ACStateType DoorUnlocked = new ACStateType(DoorStatusId.Unlocked, "Unlocked", ACBuiltInIconKeys.DoorClosedUnlocked,
             null, new[] { TypeCategories.ACBuiltInStateTypeCategories.DoorStateUnlocked });
         /// <summary>
         /// Reader modes other than locked and unlocked have no built-in category, so their own

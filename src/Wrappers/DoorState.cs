@@ -9,8 +9,8 @@ namespace QualaRix.Wrappers
 {
     public class DoorState
     {
-        public string Position { get; private set; } = "DS_Closed";
-        public string ReaderMode { get; private set; } = "DS_Locked";
+        public string Position { get; private set; } = DoorStatusId.Closed;
+        public string ReaderMode { get; private set; } = DoorStatusId.Locked;
 
         public DoorState(string doorPosition, string readerMode)
         {
