@@ -29,12 +29,12 @@ namespace QualaRix.Client
         public string ServerId { get; set; }
 
         // Events
-        public event EventHandler Connected = (b, d) => { };
-        public event EventHandler Disconnected = (b, d) => { };
-        public event EventHandler<EventTriggeredEventArgs> EventTriggered = (b, d) => { };
-        public event EventHandler<DoorStateUpdatedEventArgs> StateUpdated = (b, d) => { };
-        public event EventHandler<AlarmUpdatedEventArgs> AlarmDispositionChanged = (b, d) => { };
-        public event EventHandler<CredentialHolderChangedEventArgs> CredentialHolderChanged = (b, d) => { };
+        public event EventHandler Connected = (sender, e) => { };
+        public event EventHandler Disconnected = (sender, e) => { };
+        public event EventHandler<EventTriggeredEventArgs> EventTriggered = (sender, e) => { };
+        public event EventHandler<DoorStateUpdatedEventArgs> StateUpdated = (sender, e) => { };
+        public event EventHandler<AlarmUpdatedEventArgs> AlarmDispositionChanged = (sender, e) => { };
+        public event EventHandler<CredentialHolderChangedEventArgs> CredentialHolderChanged = (sender, e) => { };
 
         public ProWatchClient(SystemProperties systemProperties)
         {

@@ -102,10 +102,10 @@ namespace QualaRix.Managers
                 {
                     // The change notification carries only an Id, so the full holder is fetched
                     // again before it is forwarded; a holder that is not found is skipped.
-                    var acch = await _client.GetCredentialHolderAsync(e.CredentialHolderId);
-                    if (acch != null)
+                    var credentialHolder = await _client.GetCredentialHolderAsync(e.CredentialHolderId);
+                    if (credentialHolder != null)
                     {
-                        FireCredentialHoldersChanged(new ACCredentialHolder[] { acch });
+                        FireCredentialHoldersChanged(new ACCredentialHolder[] { credentialHolder });
                     }
                 }
                 catch (Exception ex)

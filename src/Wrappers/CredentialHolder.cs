@@ -81,11 +81,11 @@ namespace QualaRix.Wrappers
                 byte[] imageBytes = Convert.FromBase64String(photoBlob);
                 using (var ms = new MemoryStream(imageBytes))
                 {
-                    using (var ims = Image.FromStream(ms))
+                    using (var image = Image.FromStream(ms))
                     {
                         // The copy keeps the pixels independent of the stream and image that are
                         // disposed when the using blocks end.
-                        return new Bitmap(ims); // Ensure the 'using' block ends here after cloning
+                        return new Bitmap(image); // Ensure the 'using' block ends here after cloning
                     }
                 }
             }
