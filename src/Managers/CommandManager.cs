@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using VideoOS.Platform.AccessControl.Elements;
 using VideoOS.Platform.AccessControl.Plugin;
 using QualaRix.Client;
-using QualaRix.Constants;
 using QualaRix.Plugin;
 
 namespace QualaRix.Managers
